@@ -881,6 +881,11 @@ namespace Telerik.OpenAccess.Web
         protected override int ExecuteDelete(IDictionary keys, IDictionary oldValues)
         {
             ValidateDeleteSupported(keys, oldValues);
+            foreach (DictionaryEntry entry in DeleteParameters.GetValues(_context, _owner))
+            {
+                if (!keys.Contains(entry.Key))
+                    keys[entry.Key] = entry.Value;
+            }
             ContextDataSourceContextData data = null;
             try
             {
@@ -935,6 +940,11 @@ namespace Telerik.OpenAccess.Web
         protected override int ExecuteUpdate(IDictionary keys, IDictionary values, IDictionary oldValues)
         {
             ValidateUpdateSupported(keys, values, oldValues);
+            foreach (DictionaryEntry entry in UpdateParameters.GetValues(_context, _owner))
+            {
+                if (!values.Contains(entry.Key))
+                    values[entry.Key] = entry.Value;
+            }
             ContextDataSourceContextData data = null;
             try
             {
