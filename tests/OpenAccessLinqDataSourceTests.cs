@@ -288,12 +288,12 @@ namespace Telerik.OpenAccess.Web.Tests
             Select(dataSource);
             using (Shop other = new Shop(database))
             {
-                other.Products.Single(p => p.Id == 1).Version = 1;
+                other.Products.Single(p => p.Id == 1).Name = "Red apple";
                 other.SaveChanges();
             }
 
             Assert.Throws<InvalidOperationException>(() => dataSource.Update(Values("Id", 1), Values("Name", "Crab apple"), null));
-            Assert.Equal("Apple", Stored(1).Name);
+            Assert.Equal("Red apple", Stored(1).Name);
         }
 
         [Fact]

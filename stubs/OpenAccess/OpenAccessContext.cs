@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Runtime.CompilerServices;
 
@@ -94,7 +95,12 @@ namespace Telerik.OpenAccess
                 }
                 foreach (KeyValuePair<object, object> pair in copies)
                 {
-                    CopyValues(pair.Value, pair.Key);
+                    if (!SameValues(pair.Value, pair.Key))
+                    {
+                        CopyValues(pair.Value, pair.Key);
+                        NextVersion(pair.Key);
+                        CopyValues(pair.Key, pair.Value);
+                    }
                 }
                 foreach (object entity in deleted)
                 {
@@ -138,6 +144,21 @@ namespace Telerik.OpenAccess
             {
                 if (!property.IsReadOnly)
                     property.SetValue(target, property.GetValue(source));
+            }
+        }
+
+        private static bool SameValues(object x, object y)
+        {
+            return TypeDescriptor.GetProperties(x).Cast<PropertyDescriptor>().All(p => Equals(p.GetValue(x), p.GetValue(y)));
+        }
+
+        // A changed object's integer [ConcurrencyCheck] members count its versions, so a key read before the change no longer matches.
+        private static void NextVersion(object stored)
+        {
+            foreach (PropertyDescriptor version in TypeDescriptor.GetProperties(stored).Cast<PropertyDescriptor>()
+                .Where(p => p.Attributes[typeof(ConcurrencyCheckAttribute)] != null && (p.PropertyType == typeof(int) || p.PropertyType == typeof(long))))
+            {
+                version.SetValue(stored, Convert.ChangeType(Convert.ToInt64(version.GetValue(stored)) + 1, version.PropertyType));
             }
         }
 
