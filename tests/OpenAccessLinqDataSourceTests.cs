@@ -5,6 +5,8 @@ using System.Collections.Specialized;
 using System.ComponentModel.DataAnnotations;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Web.Compilation;
 using System.Web.DynamicData;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -336,6 +338,12 @@ namespace Telerik.OpenAccess.Web.Tests
             dataSource.ContextDisposing += (sender, e) => e.Cancel = true;
             dataSource.Insert(Values("Id", 6, "Name", "Date"));
             Assert.False(kept.Disposed);
+
+            // Outside a host Mono's BuildManager finds no type; a host adds its bin/ assemblies to this list.
+            ((List<Assembly>)typeof(BuildManager).GetField("TopLevel_Assemblies", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Add(typeof(Product).Assembly);
+            dataSource.ResourceSetName = null;
+            ((OpenAccessLinqDataSourceView)((IDataSource)dataSource).GetView(string.Empty)).EntityTypeName = typeof(Product).FullName;
+            Assert.Equal("Apple,Pear,Leek,Kale,Plum,Date", Names(Select(dataSource)));
         }
 
         [Fact]

@@ -1207,7 +1207,7 @@ namespace Telerik.OpenAccess.Web
                 else
                 {
                     Type entityType = this.EntityType;
-                    endpointName = Utils.GetEndPointForClassFullName(this.ContextType, entityType);
+                    endpointName = Utils.GetEndPointForClassFullName(contextType, entityType);
                 }
             }
             return GetMethodInfoForEndpoint(contextType, endpointName);
