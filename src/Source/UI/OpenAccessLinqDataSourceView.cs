@@ -1110,8 +1110,7 @@ namespace Telerik.OpenAccess.Web
             }
             string entityType = this.GetEntityTypeName();
 
-            ObjectKey objectKey = new ObjectKey(entityType, keyMembers, versionMembers);
-            return objectKey;
+            return new ObjectKey(entityType, keyMembers, versionMembers);
         }
 
         private ObjectKey GetObjectKeyByObjectKeyParts(IDictionary keys)
@@ -1124,8 +1123,7 @@ namespace Telerik.OpenAccess.Web
             }
             string entityType = this.GetEntityTypeName();
 
-            ObjectKey objectKey = new ObjectKey(entityType, keyMembers);
-            return objectKey;
+            return new ObjectKey(entityType, keyMembers);
         }
 
         private string GetEntityTypeName()
