@@ -23,9 +23,9 @@ namespace Telerik.OpenAccess.Web
                     Type[] typeArgs = propType.GetGenericArguments();
                     if (typeArgs != null && typeArgs.Length > 0)
                     {
-                        string typeName = typeArgs[0].Name;
+                        string typeName = typeArgs[0].FullName;
 
-                        MetaPersistentType metaPersistentType = container.PersistentTypes.FirstOrDefault(t => t.Name.Equals(typeName));
+                        MetaPersistentType metaPersistentType = container.PersistentTypes.FirstOrDefault(t => t.FullName.Equals(typeName));
                         if (metaPersistentType != null && !result.ContainsKey(metaPersistentType.FullName))
                             result.Add(metaPersistentType.FullName, propInfo.Name);
                     }
