@@ -21,11 +21,6 @@ namespace Telerik.OpenAccess.Metadata
     public class MetaPersistentType
     {
         /// <summary>
-        /// Gets or sets the short name of the type.
-        /// </summary>
-        public string Name { get; set; }
-
-        /// <summary>
         /// Gets or sets the full name of the type.
         /// </summary>
         public string FullName { get; set; }
